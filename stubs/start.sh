@@ -8,6 +8,10 @@ if [ ! -f tls/key.pem ] || [ ! -f tls/cert.pem ]; then
   openssl req -x509 -newkey rsa:2048 -nodes -days 365 -subj /CN=localhost \
     -addext "subjectAltName=DNS:localhost,IP:127.0.0.1" -keyout tls/key.pem -out tls/cert.pem 2>/dev/null
 fi
+# cert-sync makes this certificate the user's one trusted list. When it replaces an older one of the same
+# subject, its pass over Mono's BTLS store removes the new file too (the name is the subject's hash),
+# so a second pass is run to put it back.
+cert-sync --user tls/cert.pem >/dev/null
 cert-sync --user tls/cert.pem >/dev/null
 if [ -f server.pid ]; then
   old=$(cat server.pid)
