@@ -8,6 +8,7 @@ import os
 import secrets
 import ssl
 from http.server import BaseHTTPRequestHandler, HTTPServer
+from urllib.parse import parse_qsl
 
 HERE = os.path.dirname(os.path.abspath(__file__))
 TIME_FORMAT = '%Y-%m-%d %H:%M:%S'
@@ -147,11 +148,11 @@ class Handler(BaseHTTPRequestHandler):
         self.answer(self.path.lstrip('/'), body)
 
     def answer(self, path, fields):
-        """fields come as k1=v1&k2=v2, the values not URL-encoded."""
+        """fields come as k1=v1&k2=v2, the values URL-encoded."""
         route = ROUTES.get((self.command, path))
         if route is None:
             return self.send(404, b'', 'text/plain')
-        form = dict(field.partition('=')[::2] for field in fields.split('&') if field)
+        form = dict(parse_qsl(fields, keep_blank_values=True))
         session = next((s for s in SESSIONS if s['access_token'] == form.get('access_token')), None)
         reply = route(form, session) if session or route in WITHOUT_TOKEN else fail('3002')
         self.send(200, json.dumps(reply, ensure_ascii=False).encode('utf-8'), 'application/json; charset=utf-8')

@@ -33,6 +33,7 @@ namespace Tests
             Assert.Equal("access_token=" + result[4] + "&page=2", ApiHelper.Param("page=2"));
 
             Assert.Equal(new[] { "faild", "用户名或密码错误" }, User.ClientLogin("admin", "wrong"));
+            Assert.Equal("success", User.ClientLogin("ops", "op&s+1")[0]);
         }
 
         [Fact]

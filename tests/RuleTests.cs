@@ -57,6 +57,7 @@ namespace Tests
             Assert.Equal("{\"a\":\"1\",\"b\":\"2\"}", Json.ToJSON(new Dictionary<string, string> { { "a", "1" }, { "b", "2" } }));
             Assert.Equal("{}", Json.ToJSON(new Dictionary<string, string>()));
             Assert.Equal("", Json.ToJSON(null));
+            Assert.Equal("say \"hi\" \\o/", Json.ToDictionary(Json.ToJSON(new Dictionary<string, string> { { "k", "say \"hi\" \\o/" } }))["k"]);
         }
     }
 }

@@ -210,7 +210,8 @@ namespace Sellaro.WebAPI.Helper
                         File.Delete(fullPath);
                     }
                     //保存成本地文件   
-                    System.Drawing.Image.FromStream(stream).Save(fullPath);
+                    using (System.Drawing.Image image = System.Drawing.Image.FromStream(stream))
+                        image.Save(fullPath);
                 }
                 catch { }
                 finally

@@ -44,12 +44,13 @@ namespace Sellaro.WebAPI.Helper
             try
             {
                 StringBuilder sb = new StringBuilder();
-                // Every value is written as a quoted string, e.g. key "a" with value "1" gives
-                // {"a":"1"}; an empty dictionary gives "{}" and null gives "".
+                JavaScriptSerializer jobj = new JavaScriptSerializer();
+                // Every value is written as a quoted, escaped string, e.g. key "a" with value "1"
+                // gives {"a":"1"}; an empty dictionary gives "{}" and null gives "".
                 for (int i = 0; i < strDic.Count; i++)
                 {
-                    sb.AppendFormat("\"{0}\":\"{1}\",", strDic.ElementAt(i).Key,
-                    strDic.ElementAt(i).Value);
+                    sb.AppendFormat("{0}:{1},", jobj.Serialize(strDic.ElementAt(i).Key),
+                    jobj.Serialize(strDic.ElementAt(i).Value ?? ""));
                 }
                 return "{" + sb.ToString().TrimEnd(',') + "}";
             }
