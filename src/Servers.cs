@@ -29,7 +29,7 @@ namespace Sellaro.WebAPI
             try
             {
                 // The userName argument is sent as the user_id field.
-                return ApiHelper.RequestPost("oa/servers/alias", ApiHelper.Param(string.Format("user_id={0}&server_id={1}&alias={2}", Uri.EscapeDataString(userName), Uri.EscapeDataString(serverID), Uri.EscapeDataString(alias))), true);
+                return ApiHelper.RequestPost("oa/servers/alias", ApiHelper.Param(string.Format("user_id={0}&server_id={1}&alias={2}", System.Net.WebUtility.UrlEncode(userName), System.Net.WebUtility.UrlEncode(serverID), System.Net.WebUtility.UrlEncode(alias))), true);
             }
             catch { }
             return null;

@@ -22,7 +22,7 @@ namespace Sellaro.WebAPI
                 Dictionary<string, object> dic = null;
                 // Login has no token yet, so the body is built directly instead of through
                 // ApiHelper.Param.
-                dic = Sellaro.WebAPI.ApiHelper.RequestPost("a/users/login", string.Format("client_detail={0}&user_name={1}&user_pwd={2}", clientDetail, Uri.EscapeDataString(user), Uri.EscapeDataString(pwd)), true);
+                dic = Sellaro.WebAPI.ApiHelper.RequestPost("a/users/login", string.Format("client_detail={0}&user_name={1}&user_pwd={2}", clientDetail, System.Net.WebUtility.UrlEncode(user), System.Net.WebUtility.UrlEncode(pwd)), true);
                 string code = dic["q_result"].ToString();
                 if (code == "1")
                 {
