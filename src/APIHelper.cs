@@ -187,7 +187,7 @@ namespace Sellaro.WebAPI
         /// <returns></returns>
         public static string Base64_En(string src)
         {
-            var bytes = Encoding.UTF8.GetBytes(src.ToString());
+            var bytes = Encoding.UTF8.GetBytes(src);
             string retstr = Convert.ToBase64String(bytes);
             // URL-safe variant with a backtick for padding. Example: "hi?" encodes to "aGk/" and
             // becomes "aGk_"; "a" gives "YQ==" and becomes "YQ``".

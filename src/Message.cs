@@ -14,7 +14,7 @@ namespace Sellaro.WebAPI
         {
             try
             {
-                return ApiHelper.RequestPostList("a/users/getnew", ApiHelper.Param(string.Format("n_size={0}&b_size={1}&build={2}", n_size.ToString(), b_size.ToString(), build.ToString())), type, false);
+                return ApiHelper.RequestPostList("a/users/getnew", ApiHelper.Param(string.Format("n_size={0}&b_size={1}&build={2}", n_size, b_size, build)), type, false);
             }
             catch { }
             return null;

@@ -64,7 +64,7 @@ namespace Sellaro.WebAPI
                 Dictionary<string, object> dic = new Dictionary<string, object>();
                 // Uses GET with the token in the query string; any failure, missing key or non-"1"
                 // result gives 0.
-                dic = Sellaro.WebAPI.Helper.Json.ToDictionary(Sellaro.WebAPI.Helper.Http.RequestGet("oa/user/active", Sellaro.WebAPI.ApiHelper.Param(string.Format("data=active"))));
+                dic = Sellaro.WebAPI.Helper.Json.ToDictionary(Sellaro.WebAPI.Helper.Http.RequestGet("oa/user/active", Sellaro.WebAPI.ApiHelper.Param("data=active")));
                 if (dic["q_result"].ToString() == "1")
                 {
                     return 1;

@@ -60,12 +60,11 @@ namespace Sellaro.WebAPI.Helper
                 request.Method = "GET";
                 using (WebResponse response = request.GetResponse())
                 {
-                    HttpWebResponse httpReponse = response as HttpWebResponse;
                     Stream stream = null;
                     StreamReader reader = null;
                     try
                     {
-                        stream = httpReponse.GetResponseStream();
+                        stream = response.GetResponseStream();
                         reader = new StreamReader(stream);
                         html = reader.ReadToEnd();
                     }
