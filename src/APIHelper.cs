@@ -26,8 +26,7 @@ namespace Sellaro.WebAPI
         {
             // The token always comes first. Example: with token "t1", Param("page=2") gives
             // "access_token=t1&page=2" and Param("") gives "access_token=t1&".
-            srcParam = string.Format("access_token={0}&{1}", VALID_TOKEN, srcParam);
-            return srcParam;
+            return string.Format("access_token={0}&{1}", VALID_TOKEN, srcParam);
         }
         /// <summary>
         /// 用户登录后注入认证信息
@@ -104,10 +103,9 @@ namespace Sellaro.WebAPI
             try
             {
                 string clientDetail = Base64_En(Sellaro.WebAPI.Helper.SystemInfo.ClientInfo());
-                Dictionary<string, object> dic = null;
                 // Sends the stored client id, secret and refresh token; the access token is not
                 // included.
-                dic = Sellaro.WebAPI.ApiHelper.RequestPost("a/users/refreshtoken", string.Format("client_id={0}&client_secret={1}&refresh_token={2}", ApiHelper.CLIENT_ID, ApiHelper.CLIENT_SECRET, ApiHelper.REFRESH_TOKEN), true);
+                Dictionary<string, object> dic = Sellaro.WebAPI.ApiHelper.RequestPost("a/users/refreshtoken", string.Format("client_id={0}&client_secret={1}&refresh_token={2}", ApiHelper.CLIENT_ID, ApiHelper.CLIENT_SECRET, ApiHelper.REFRESH_TOKEN), true);
                 string code = dic["q_result"].ToString();
                 if (code == "1")
                 {

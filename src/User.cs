@@ -19,10 +19,9 @@ namespace Sellaro.WebAPI
             try
             {
                 string clientDetail = ApiHelper.Base64_En(Sellaro.WebAPI.Helper.SystemInfo.ClientInfo());
-                Dictionary<string, object> dic = null;
                 // Login has no token yet, so the body is built directly instead of through
                 // ApiHelper.Param.
-                dic = Sellaro.WebAPI.ApiHelper.RequestPost("a/users/login", string.Format("client_detail={0}&user_name={1}&user_pwd={2}", clientDetail, System.Net.WebUtility.UrlEncode(user), System.Net.WebUtility.UrlEncode(pwd)), true);
+                Dictionary<string, object> dic = Sellaro.WebAPI.ApiHelper.RequestPost("a/users/login", string.Format("client_detail={0}&user_name={1}&user_pwd={2}", clientDetail, System.Net.WebUtility.UrlEncode(user), System.Net.WebUtility.UrlEncode(pwd)), true);
                 string code = dic["q_result"].ToString();
                 if (code == "1")
                 {
@@ -61,10 +60,9 @@ namespace Sellaro.WebAPI
         {
             try
             {
-                Dictionary<string, object> dic = new Dictionary<string, object>();
                 // Uses GET with the token in the query string; any failure, missing key or non-"1"
                 // result gives 0.
-                dic = Sellaro.WebAPI.Helper.Json.ToDictionary(Sellaro.WebAPI.Helper.Http.RequestGet("oa/user/active", Sellaro.WebAPI.ApiHelper.Param("data=active")));
+                Dictionary<string, object> dic = Sellaro.WebAPI.Helper.Json.ToDictionary(Sellaro.WebAPI.Helper.Http.RequestGet("oa/user/active", Sellaro.WebAPI.ApiHelper.Param("data=active")));
                 if (dic["q_result"].ToString() == "1")
                 {
                     return 1;

@@ -27,14 +27,12 @@ namespace Sellaro.WebAPI.Helper
             {
                 return ip;
             }
-            string url = string.Format("https://{0}:{1}/", ip, Static.Main.HttpParameter.httpsDefaultPort);
-            return url;
+            return string.Format("https://{0}:{1}/", ip, Static.Main.HttpParameter.httpsDefaultPort);
         }
 
         public static void SetUrlHeader(string ip)
         {
-            string url = string.Format("https://{0}:{1}/", ip, Static.Main.HttpParameter.httpsDefaultPort);
-            urlHeader = url;
+            urlHeader = string.Format("https://{0}:{1}/", ip, Static.Main.HttpParameter.httpsDefaultPort);
         }
 
         /// <summary>

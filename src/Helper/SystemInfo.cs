@@ -11,9 +11,7 @@ namespace Sellaro.WebAPI.Helper
         {
             // Produces JSON members without surrounding braces; appVersion joins the OS string and
             // the CLR version with no separator.
-            string client = string.Format("\"client\":\"windows\",\"hostname\":\"{0}\",\"appVersion\":\"{1}\"", HostName(), SysVersion() + NetVersion());
-            return client;
-
+            return string.Format("\"client\":\"windows\",\"hostname\":\"{0}\",\"appVersion\":\"{1}\"", HostName(), SysVersion() + NetVersion());
         }
 
         public static string HostName()
